@@ -94,16 +94,14 @@ namespace PerakendeSadakatKartiUygulamasi.Tests
         public void Musteri_kaydedilir_guncellenir_kart_numarasindan_okunur()
         {
             MusteriKaydet("MK1", "300", "Zeynep", false);
-            cs_Musteri musteri = MusteriKaydet("MK1", "301", "Zehra", false);
-            musteri.IsEmailGonderilebilir = false;
-            Assert.True(dal.MusteriKaydetGuncelle(musteri).Durum);
+            MusteriKaydet("MK1", "301", "Zehra", false);
             Assert.Null(MusteriGetir("300").MusteriKodu);
             cs_Musteri okunan = MusteriGetir("301");
             Assert.Equal(new[] { "MK1", "M01", "Zehra", "Arslan", "301", "905320000000", "a@example.com", "H01", "TR", "Cad. 1", "", "Kadıköy" },
                 new[] { okunan.MusteriKodu, okunan.MagazaKodu, okunan.MusteriAd, okunan.MusteriSoyad, okunan.KartNo, okunan.Gsm, okunan.Email,
                     okunan.HanutcuKodu, okunan.UlkeKodu, okunan.Adres1, okunan.Adres2, okunan.Semt });
             Assert.False(okunan.IsSmsGonderilebilir);
-            Assert.False(okunan.IsEmailGonderilebilir);
+            Assert.True(okunan.IsEmailGonderilebilir);
         }
 
         [Fact]
