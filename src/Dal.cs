@@ -469,6 +469,7 @@ where tbMusteriKarti.nKartNo=@KartNo
                 // here. The country argument is fixed to "TR". This method does not use the
                 // database connection.
                 string No = client.smsGonder1NV2(_csSmsMesaj.ApiUserName, _csSmsMesaj.ApiPassword, _csSmsMesaj.MesajBaslik, _csSmsMesaj.Mesaj, new string[] { _csSmsMesaj.TelefonNo }, "TR", "", "", "", 0);
+                client.Close();
                 x.Durum = true;
                 x.Deger=No;
                 return x;
